@@ -120,8 +120,8 @@ namespace MelvoLix.Classes
                 MethodInfo parse = null;
 
                 MethodInfo[] tAllMethods = optionSetType.GetMethods();
-                add = tAllMethods[6];
-                parse = tAllMethods[10];
+                add = optionSetType.GetMethod("Add", new[] { typeof(string), typeof(Action<string>) });
+                parse = optionSetType.GetMethod("Parse", new[] { typeof(IEnumerable<string>) });
 
                 // Step 3: register the options and their handlers
                 if (add != null)
