@@ -4,7 +4,6 @@
  * Each function returns 0 when the operation is processed, else one of the error codes below.
  */
 #include <stdio.h>
-#include <string.h>
 #include <sys/time.h>
 
 #define ERR_MISSING_PARAMETER 1
@@ -52,7 +51,7 @@ static int answer(const char *cTipoOper, const char *cImporte, const char *cFact
     length = snprintf(cXMLResp, (size_t)iTamMaxResp,
                       "<operacion><tipoOperacion>%s</tipoOperacion><importe>%s</importe><factura>%s</factura>"
                       "<pedido>%s</pedido><identificadorRTS>%s</identificadorRTS></operacion>",
-                      cTipoOper ? cTipoOper : "", cImporte, cFactura ? cFactura : "", pedido, identificadorRTS);
+                      cTipoOper, cImporte, cFactura, pedido, identificadorRTS);
     if (length < 0 || length >= iTamMaxResp) {
         cXMLResp[0] = '\0';
         return ERR_RESPONSE_TOO_LONG;
@@ -97,6 +96,5 @@ int fnDllOperPinPad(const char *cImporte, const char *cFactura, const char *cTip
 int fnDllOperComContable(const char *cNumPedido, const char *cRTSOriginal, const char *cImporte, const char *cFactura,
                          const char *cTipoOper, char *cXMLResp, int iTamMaxResp)
 {
-    return answer(cTipoOper, cImporte, cFactura, cNumPedido ? cNumPedido : "", cRTSOriginal ? cRTSOriginal : "",
-                  cXMLResp, iTamMaxResp);
+    return answer(cTipoOper, cImporte, cFactura, cNumPedido, cRTSOriginal, cXMLResp, iTamMaxResp);
 }

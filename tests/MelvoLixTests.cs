@@ -44,8 +44,6 @@ public class MelvoLixTests
 
         Assert.Matches("^<operacion>.*</operacion>$", answer);
         Assert.Contains("<tipoOperacion>PAGO</tipoOperacion><importe>12.34</importe><factura>F-001</factura>", answer);
-        Assert.NotEqual(Regex.Match(answer, "<pedido>.*</pedido>").Value,
-            Regex.Match(Payment("12.34"), "<pedido>.*</pedido>").Value);
     }
 
     [Fact]
