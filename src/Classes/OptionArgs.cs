@@ -110,10 +110,10 @@ namespace MelvoLix.Classes
             {
                 string folder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 string path = Path.Combine(folder, "NDesk.Options.dll");
-                var assemblia = Assembly.LoadFile(path);
+                var assembly = Assembly.LoadFile(path);
 
                 // Step 2: dynamically get all the required types from the assembly
-                var optionSetType = assemblia.GetType("NDesk.Options.OptionSet");
+                var optionSetType = assembly.GetType("NDesk.Options.OptionSet");
 
                 var optionSet = Activator.CreateInstance(optionSetType);
                 MethodInfo add = null; 
