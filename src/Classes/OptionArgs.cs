@@ -105,14 +105,14 @@ namespace MelvoLix.Classes
         {
             _NoneArgs = (args?.Length ?? 0) == 0;
 
-            // Step 1: dynamically load the NDesk.Options.dll assembly
+            // dynamically load the NDesk.Options.dll assembly
             try
             {
                 string folder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 string path = Path.Combine(folder, "NDesk.Options.dll");
                 var assembly = Assembly.LoadFile(path);
 
-                // Step 2: dynamically get all the required types from the assembly
+                // dynamically get all the required types from the assembly
                 var optionSetType = assembly.GetType("NDesk.Options.OptionSet");
 
                 var optionSet = Activator.CreateInstance(optionSetType);
@@ -123,7 +123,7 @@ namespace MelvoLix.Classes
                 add = optionSetType.GetMethod("Add", new[] { typeof(string), typeof(Action<string>) });
                 parse = optionSetType.GetMethod("Parse", new[] { typeof(IEnumerable<string>) });
 
-                // Step 3: register the options and their handlers
+                // register the options and their handlers
                 if (add != null)
                 {
                     Action<string> actDebugMode = e => _debugMode = true; // bool type with no value
@@ -150,7 +150,7 @@ namespace MelvoLix.Classes
                     add.Invoke(optionSet, new object[] { kRTSOriginal, actRTSOriginal });
                 }
 
-                // Step 4: execute .Parse to process the args
+                // execute .Parse to process the args
                 try {
                     if (parse != null)
                         parse.Invoke(optionSet, new object[] { args });
