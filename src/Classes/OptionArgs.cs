@@ -116,12 +116,8 @@ namespace MelvoLix.Classes
                 var optionSetType = assembly.GetType("NDesk.Options.OptionSet");
 
                 var optionSet = Activator.CreateInstance(optionSetType);
-                MethodInfo add = null; 
-                MethodInfo parse = null;
-
-                MethodInfo[] tAllMethods = optionSetType.GetMethods();
-                add = optionSetType.GetMethod("Add", new[] { typeof(string), typeof(Action<string>) });
-                parse = optionSetType.GetMethod("Parse", new[] { typeof(IEnumerable<string>) });
+                MethodInfo add = optionSetType.GetMethod("Add", new[] { typeof(string), typeof(Action<string>) });
+                MethodInfo parse = optionSetType.GetMethod("Parse", new[] { typeof(IEnumerable<string>) });
 
                 // register the options and their handlers
                 if (add != null)
