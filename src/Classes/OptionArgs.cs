@@ -167,9 +167,9 @@ namespace MelvoLix.Classes
                 {
                     continue;
                 }
-                if (int.TryParse(text, out var result2))
+                if (int.TryParse(text, out var number))
                 {
-                    list.Add(result2);
+                    list.Add(number);
                 }
             }
             param = list;
